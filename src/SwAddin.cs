@@ -100,7 +100,7 @@ namespace DimIQ
         /// </summary>
         public int EnableBalloonCommands()
         {
-            return _swDrawing != null && InspectionBalloons.BalloonsAndLayerExist(this, _swDrawing, INSPLAYERNAME) ? 1 : 0;
+            return InspectionBalloons.BalloonsAndLayerExist(this, _swDrawing, INSPLAYERNAME) ? 1 : 0;
         }
     }
 }

@@ -54,11 +54,10 @@ namespace DimIQ.Tests
                 return Drawings.Record(drawing, d => d.InspectionDims).Select(b => b.Substring(b.IndexOf(' ') + 1)).ToArray();
             }
 
+            string[] all = Items(false, false, false);
             Assert.Equal(new[] { "D1@Drawing View1", "D3@Drawing View1", "DetailItem1@Drawing View1", "D1@Drawing View2", "D1@Drawing View3" }, Items(true, false, false));
-            Assert.DoesNotContain("D3@Drawing View1", Items(false, true, false));
-            Assert.Equal(6, Items(false, true, false).Length);
-            Assert.DoesNotContain("D4@Drawing View1", Items(false, false, true));
-            Assert.Equal(6, Items(false, false, true).Length);
+            Assert.Equal(all.Where(item => item != "D3@Drawing View1"), Items(false, true, false));
+            Assert.Equal(all.Where(item => item != "D4@Drawing View1"), Items(false, false, true));
         }
 
         [Fact]
