@@ -29,7 +29,7 @@ namespace DimIQ.Tests
                 "1 Sheet1/Drawing View1 0.216 0.108 " + Layer,
                 "2 Sheet1/Drawing View1 0.089 0.131 " + Layer,
                 "3 Sheet1/Drawing View1 0.266 0.216 " + Layer,
-                "4 Sheet1/Drawing View1 0.18 0.237 " + Layer,
+                "4 Sheet1/Drawing View1 0.18 0.216 " + Layer,
                 "5 Sheet1/Drawing View1 0.227 0.05 " + Layer,
                 "6 Sheet1/Drawing View2 0.239 0.091 " + Layer,
                 "7 Sheet2/Drawing View3 0.25 0.089 " + Layer,
@@ -42,6 +42,7 @@ namespace DimIQ.Tests
 
             Assert.Equal(7, Add(addin, drawing, resetOrder: true));
             Assert.Equal(expected, Drawings.Balloons(drawing));
+            Assert.Equal(7, Drawings.Record(drawing, d => d.InspectionDims).Length);
         }
 
         [Fact]
@@ -80,7 +81,7 @@ namespace DimIQ.Tests
         }
 
         [Fact]
-        public void DeletedBalloonIsNotAddedAgain()
+        public void DeletedBalloonsAreNotAddedAgain()
         {
             var addin = new SwAddin();
             DrawingDoc drawing = Drawings.Open();
@@ -88,17 +89,19 @@ namespace DimIQ.Tests
 
             drawing.Sheets[0].Views[0].Notes[0].Annotation.Select(false);
             Assert.Equal(0, InspectionBalloons.InspBalloon(drawing));
-            Note third = drawing.Sheets[0].Views[0].Notes.First(n => n.Text == "3");
-            third.Annotation.Select(false);
-            Assert.Equal(3, InspectionBalloons.InspBalloon(drawing));
+            foreach (string number in new[] { "3", "5" })
+            {
+                drawing.Sheets[0].Views[0].Notes.First(n => n.Text == number).Annotation.Select(false);
+                InspectionBalloons.SetInspBalloonDeleted(addin, drawing, InspectionBalloons.InspBalloon(drawing));
+                drawing.EditDelete();
+            }
+            Assert.Equal(new[] { "3 D4@Drawing View1", "5 DetailItem1@Drawing View1" }, Drawings.Record(drawing, d => d.DeletedInspBalloons));
 
-            InspectionBalloons.SetInspBalloonDeleted(addin, drawing, 3);
-            drawing.EditDelete();
-            Assert.Equal(new[] { "3 D4@Drawing View1" }, Drawings.Record(drawing, d => d.DeletedInspBalloons));
-
-            Assert.Equal(6, Add(addin, drawing, resetOrder: true));
-            Assert.Equal(new[] { "1 D1@Drawing View1", "2 D3@Drawing View1", "3 D5@Drawing View1" },
-                Drawings.Record(drawing, d => d.InspectionDims).Skip(7).Take(3));
+            Assert.Equal(5, Add(addin, drawing, resetOrder: true));
+            Assert.Equal(new[] { "1 D1@Drawing View1", "2 D3@Drawing View1", "3 D5@Drawing View1", "4 D1@Drawing View2", "5 D1@Drawing View3" },
+                Drawings.Record(drawing, d => d.InspectionDims));
+            Assert.Equal(5, Add(addin, drawing, resetOrder: true));
+            Assert.Equal(0, Add(addin, drawing));
         }
     }
 }

@@ -36,6 +36,7 @@ namespace DimIQ.Tests
             drawing.EditDelete();
             Assert.Equal(new[] { "2 D3@Drawing View1" }, Drawings.Record(drawing, d => d.DeletedInspBalloons));
             Assert.Equal(6, InspectionBalloons.AddInspectionBalloons(addin, drawing, SwAddin.INSPLAYERNAME, false, false, false, true));
+            Assert.Equal(new[] { "2 D3@Drawing View1" }, Drawings.Record(drawing, d => d.DeletedInspBalloons));
 
             addin.ToggleInspectionBalloons();
             Assert.False(drawing.Layers.Single().Visible);

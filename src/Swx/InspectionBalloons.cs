@@ -23,8 +23,7 @@ namespace DimIQ.Swx
         /// </summary>
         public static int AddInspectionBalloons(SwAddin swAddin, SolidWorks.Interop.sldworks.ModelDoc2 swDwg, string layerName, bool inspectionDimsOnly, bool omitBasic, bool omitRef, bool resetOrder)
         {
-            // This holds only this run's additions. They are appended to the stored record at the
-            // end.
+            // This holds only this run's additions. They are appended to the record at the end.
             List<InspBalloon> newDimList = new List<InspBalloon>();
 
             DrawingData drawingdata = ThirdPartyStorage.ReadXMLDrawingData(swDwg, ref swAddin._xmlDrawingData);
@@ -40,7 +39,7 @@ namespace DimIQ.Swx
             int balloonNum = GetNextBalloonNum(inspectionDimList);
             // Removal keeps the stored record (preserveDimIds is true) and the deleted list still
             // applies. Clearing the local list makes every other item count as new, numbered from
-            // 1.
+            // 1, and the stored record is replaced by this run's entries.
             if (resetOrder == true)
             {
                 balloonNum = 1;
@@ -190,11 +189,11 @@ namespace DimIQ.Swx
                 swDrawing.ActivateSheet(CurrentSheetName);
             }
 
-            // Storing also empties DeletedInspBalloons, so that list is only cleared when at least
-            // one balloon was added.
-            if (newDimList.Count > 0)
+            // A reset stores even when nothing was added, as its balloons were all removed. The
+            // deleted list read above is stored back, so deletions are remembered.
+            if (newDimList.Count > 0 || resetOrder == true)
             {
-                StoreInspectionDims(swAddin, swDwg, newDimList);
+                StoreInspectionDims(swAddin, swDwg, inspectionDimList.Concat(newDimList).ToList(), balloonDeletedList);
             }
 
             // This is the number of balloons placed in this run, 0 when nothing was added.
@@ -261,7 +260,7 @@ namespace DimIQ.Swx
 
                     if (dimPos[1] > viewPos[1])
                     {
-                        balloonPos[1] = dimPos[1] + Math.Abs(dimPos[1] - (1.1 * textPos[1])) + offsetGap;
+                        balloonPos[1] = dimPos[1] + Math.Abs(dimPos[1] - textPos[1]) + offsetGap;
                     }
                     else
                     {
@@ -531,7 +530,7 @@ namespace DimIQ.Swx
             // emptied.
             if (preserveDimIds == false)
             {
-                StoreInspectionDims(swAddin, swDwg, null);
+                StoreInspectionDims(swAddin, swDwg, null, null);
             }
 
             return iDeleted;
@@ -552,12 +551,12 @@ namespace DimIQ.Swx
 
                 List<InspBalloon> inspectionDimList = drawingdata.InspectionDims?.ToList() ?? new List<InspBalloon>();
 
-                List<InspBalloon> deletedBalloonList = new List<InspBalloon>();
+                List<InspBalloon> deletedBalloonList = drawingdata.DeletedInspBalloons?.ToList() ?? new List<InspBalloon>();
 
                 foreach (InspBalloon balloon in inspectionDimList)
                 {
-                    // Every stored entry with this number is matched, and duplicates are kept. The
-                    // deleted list is then set to just these entries.
+                    // Every stored entry with this number is matched, and duplicates are kept. These
+                    // entries are added to the deleted list.
                     if (balloon.BalloonNum == deletedBalloonNum)
                     {
                         deletedBalloonList.Add(balloon);
@@ -580,7 +579,7 @@ namespace DimIQ.Swx
             }
         }
 
-        static private void StoreInspectionDims(SwAddin swAddin, SolidWorks.Interop.sldworks.ModelDoc2 swDwg, List<InspBalloon> inspectionDimList)
+        static private void StoreInspectionDims(SwAddin swAddin, SolidWorks.Interop.sldworks.ModelDoc2 swDwg, List<InspBalloon> inspectionDimList, List<InspBalloon> deletedBalloonList)
         {
             //Avoid race condition when accessing xml blob (overwrites deleted balloons otherwise)
             do { Application.DoEvents(); } while (swAddin.ReadingSheetData == true || swAddin.CheckingSheetOrder == true);
@@ -589,20 +588,18 @@ namespace DimIQ.Swx
             {
                 DrawingData drawingdata = ThirdPartyStorage.ReadXMLDrawingData(swDwg, ref swAddin._xmlDrawingData);
 
-                List<InspBalloon> inspectionDimListExisting = drawingdata.InspectionDims?.ToList() ?? new List<InspBalloon>();
-
                 if (inspectionDimList != null)
                 {
-                    // New entries are appended to the stored ones without checking for duplicates.
-                    // A null list instead clears the stored balloons.
-                    drawingdata.InspectionDims = inspectionDimListExisting.Concat(inspectionDimList).ToArray();
+                    // The list is the whole record and replaces the stored one. A null list instead
+                    // clears the stored balloons.
+                    drawingdata.InspectionDims = inspectionDimList.ToArray();
                 }
                 else
                 {
                     drawingdata.InspectionDims = new InspBalloon[0];
                 }
 
-                drawingdata.DeletedInspBalloons = new InspBalloon[0];
+                drawingdata.DeletedInspBalloons = deletedBalloonList?.ToArray() ?? new InspBalloon[0];
 
                 string xml = XmlData.SerializeXMLDrawingData(drawingdata);
 
