@@ -586,7 +586,8 @@ namespace DimIQ.Swx
             swAddin.ReadingSheetData = true;
             try
             {
-                DrawingData drawingdata = ThirdPartyStorage.ReadXMLDrawingData(swDwg, ref swAddin._xmlDrawingData);
+                // Both lists are written whole, so nothing of the stored record needs reading.
+                DrawingData drawingdata = new DrawingData();
 
                 if (inspectionDimList != null)
                 {
