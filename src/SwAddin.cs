@@ -66,7 +66,7 @@ namespace DimIQ
 
         private int OnDeleteSelectionPreNotify()
         {
-            int balloonNum = InspectionBalloons.InspBalloon(_swDrawing);
+            int balloonNum = InspectionBalloons.GetSelectedBalloonNum(_swDrawing);
             if (balloonNum > 0)
                 InspectionBalloons.SetInspBalloonDeleted(this, _swDrawing, balloonNum);
             return 0;

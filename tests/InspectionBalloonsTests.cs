@@ -88,11 +88,11 @@ namespace DimIQ.Tests
             Add(addin, drawing);
 
             drawing.Sheets[0].Views[0].Notes[0].Annotation.Select(false);
-            Assert.Equal(0, InspectionBalloons.InspBalloon(drawing));
+            Assert.Equal(0, InspectionBalloons.GetSelectedBalloonNum(drawing));
             foreach (string number in new[] { "3", "5" })
             {
                 drawing.Sheets[0].Views[0].Notes.First(n => n.Text == number).Annotation.Select(false);
-                InspectionBalloons.SetInspBalloonDeleted(addin, drawing, InspectionBalloons.InspBalloon(drawing));
+                InspectionBalloons.SetInspBalloonDeleted(addin, drawing, InspectionBalloons.GetSelectedBalloonNum(drawing));
                 drawing.EditDelete();
             }
             Assert.Equal(new[] { "3 D4@Drawing View1", "5 DetailItem1@Drawing View1" }, Drawings.Record(drawing, d => d.DeletedInspBalloons));

@@ -356,7 +356,7 @@ namespace DimIQ.Swx
             swNote.SetBalloon(1, 2);
 
             // This tag is how balloons are recognised later. RemoveAllBalloons needs an exact
-            // match, while InspBalloon accepts any tag containing it.
+            // match, while GetSelectedBalloonNum accepts any tag containing it.
             swNote.TagName = "DimIQ";
 
             SolidWorks.Interop.sldworks.Annotation swAnn = (SolidWorks.Interop.sldworks.Annotation)swNote.GetAnnotation();
@@ -367,7 +367,7 @@ namespace DimIQ.Swx
         }
 
 
-        public static int InspBalloon(SolidWorks.Interop.sldworks.ModelDoc2 swDwg)
+        public static int GetSelectedBalloonNum(SolidWorks.Interop.sldworks.ModelDoc2 swDwg)
         {
             SolidWorks.Interop.sldworks.SelectionMgr swSelMgr = swDwg.SelectionManager;
 
