@@ -212,7 +212,6 @@ namespace SolidWorks.Interop.sldworks
         [XmlElement("Frame")] public List<Frame> Frames = new List<Frame>();
 
         public object GetAnnotation() => Annotation;
-        public int GetFrameCount() => Frames.Count;
         // Frames are counted from 1.
         public object GetFrameValues(int frame) => Frames[frame - 1].Values;
         public object GetFrameSymbols3(int frame) => Frames[frame - 1].Symbols;

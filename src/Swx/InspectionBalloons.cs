@@ -160,9 +160,9 @@ namespace DimIQ.Swx
                             double[] gTolPos = GetInspBalloonPosition((double[])gTolAnn.GetPosition(), swGTol, viewPos);
                             
                             InspBalloon existingGtolBalloon = inspectionDimList.FirstOrDefault(x => x.ItemName == gTolAnn.GetName() && x.SheetName == sheetName && x.ViewName == swView.Name);
-                            InspBalloon deletedballoonDimInfo = balloonDeletedList.FirstOrDefault(x => x.ItemName == gTolAnn.GetName() && x.SheetName == sheetName && x.ViewName == swView.Name);
+                            InspBalloon deletedGtolBalloon = balloonDeletedList.FirstOrDefault(x => x.ItemName == gTolAnn.GetName() && x.SheetName == sheetName && x.ViewName == swView.Name);
 
-                            if (existingGtolBalloon == null && deletedballoonDimInfo == null)
+                            if (existingGtolBalloon == null && deletedGtolBalloon == null)
                             {
                                 AddInspBalloon(swDwg, gTolPos, balloonNum.ToString(), layerName);
                                 newDimList.Add(new InspBalloon
@@ -320,16 +320,15 @@ namespace DimIQ.Swx
             var balloonPos = new double[2];
             double offsetGap = 0.005;
 
-            int iFrameCount = gTolDim.GetFrameCount();
-            object[] vPropArray1 = (object[])gTolDim.GetFrameValues(1);
-            int symbolCount = vPropArray1.Count(s => !string.IsNullOrEmpty(s.ToString()));
-            object[] vPropArray2 = (object[])gTolDim.GetFrameSymbols3(1);
-            int fcfSymbolCount = vPropArray2.Count(s => !string.IsNullOrEmpty(s.ToString()));
+            object[] frameValues = (object[])gTolDim.GetFrameValues(1);
+            int valueCount = frameValues.Count(s => !string.IsNullOrEmpty(s.ToString()));
+            object[] frameSymbols = (object[])gTolDim.GetFrameSymbols3(1);
+            int fcfSymbolCount = frameSymbols.Count(s => !string.IsNullOrEmpty(s.ToString()));
 
             // The frame width is estimated from frame 1 only: 6 mm per non-empty value plus 10 mm
             // per non-empty symbol. With two values and one symbol, the balloon sits 0.012 + 0.010
             // + 0.005 = 0.027 m from the annotation.
-            double textPosOffsetX = symbolCount * 0.006 + fcfSymbolCount * 0.010;
+            double textPosOffsetX = valueCount * 0.006 + fcfSymbolCount * 0.010;
 
             if (gTolPos[0] > viewPos[0])
             {
