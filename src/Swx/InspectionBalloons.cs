@@ -260,11 +260,11 @@ namespace DimIQ.Swx
 
                     if (dimPos[1] > viewPos[1])
                     {
-                        balloonPos[1] = dimPos[1] + Math.Abs(dimPos[1] - textPos[1]) + offsetGap;
+                        balloonPos[1] = dimPos[1] + textPosOffsetY + offsetGap;
                     }
                     else
                     {
-                        balloonPos[1] = dimPos[1] - Math.Abs(dimPos[1] - textPos[1]) - offsetGap;
+                        balloonPos[1] = dimPos[1] - textPosOffsetY - offsetGap;
                     }
                 }
                 else
